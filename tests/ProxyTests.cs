@@ -228,13 +228,14 @@ namespace AppServerGateway.Tests
         {
             int puerto = Servidor.PuertoLibre();
             Process p = Iniciar(puerto);
-            AppServerProxy proxy = Servidor.Conectar(puerto);
-            Midas.IAppServer midas = proxy;
-            IAppServerContract servidor = proxy;
-            Matar(p);
-            p = Iniciar(puerto);
+            Midas.IAppServer midas;
             try
             {
+                AppServerProxy proxy = Servidor.Conectar(puerto);
+                midas = proxy;
+                IAppServerContract servidor = proxy;
+                Matar(p);
+                p = Iniciar(puerto);
                 int errores;
                 object owner = null;
                 Assert.Equal(DBNull.Value, midas.AS_ApplyUpdates("RECONEXION", new byte[] { 1 }, 0, out errores, ref owner));

@@ -118,12 +118,13 @@ namespace AppServer
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             pDataOUT = null;
-            if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
+            string nombre = Convert.ToString(pDataIN[0]);
+            if (nombre == "")
             {
                 pStError = "Usuario no válido";
                 return 1;
             }
-            usuario = Convert.ToString(pDataIN[0]);
+            usuario = nombre;
             pDataOUT = new object[] { usuario };
             pStError = "";
             return 0;
