@@ -297,13 +297,13 @@ namespace AppServerGateway
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return -1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return -1;
             }
             catch (Exception e)
             {

@@ -250,6 +250,9 @@ namespace AppServerGateway.Tests
             {
                 Matar(p);
             }
+            object datosLogin;
+            string errorLogin;
+            Assert.NotEqual(0, ((IAppServerContract)midas).ProgramLogin(new object[] { "ana", "clave" }, out datosLogin, out errorLogin));
             Assert.Throws<COMException>(() => midas.AS_GetProviderNames());
         }
     }
