@@ -15,8 +15,8 @@ namespace AppServerGateway
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         public AppServerProxy()
         {
@@ -24,17 +24,17 @@ namespace AppServerGateway
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0) throw (new System.Runtime.InteropServices.COMException(g_Txterror));
         }
 
         private ServiceReference.IAppServerWcf com; // WCF Service COM
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
 
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcf>(valueA,valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcf>(servidor,puerto).Channel;
         }
 
         public object AS_ApplyUpdates

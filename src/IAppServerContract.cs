@@ -5,8 +5,8 @@ namespace AppServerGateway
     {
         void Set_Appserver
         (
-            string valueA,
-            string valueB
+            string servidor,
+            string puerto
         );
 
         int ProgramLogin

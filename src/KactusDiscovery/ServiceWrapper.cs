@@ -7,11 +7,10 @@ namespace KactusDiscovery
     {
         private readonly T channel;
 
-        // valueA: nombre del servidor de aplicaciones; valueB: su puerto
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            ChannelFactory<T> factory = new ChannelFactory<T>(binding, new EndpointAddress(new Uri("net.tcp://" + valueA + ":" + valueB + "/")));
+            ChannelFactory<T> factory = new ChannelFactory<T>(binding, new EndpointAddress(new Uri("net.tcp://" + servidor + ":" + puerto + "/")));
             channel = factory.CreateChannel();
         }
 
