@@ -350,8 +350,7 @@ namespace AppServerGateway
         {
             try
             {
-                DateTime objDateTime = com.BuscarFechaServidor();
-                return objDateTime;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -427,8 +426,7 @@ namespace AppServerGateway
             try
             {
                 object[] lstDatos = (object[])pDataIN;
-                int numRetorno = com.GenerarRMT(lstDatos);
-                return numRetorno;
+                return com.GenerarRMT(lstDatos);
             }
             catch (FaultException e)
             {
@@ -547,7 +545,7 @@ namespace AppServerGateway
                 if (((IClientChannel)com).State == CommunicationState.Faulted)
                     ((IClientChannel)com).Abort();
                 else
-                    ((ICommunicationObject)((IClientChannel)com)).Close();
+                    ((IClientChannel)com).Close();
         }
         #endregion
 
